@@ -21,13 +21,19 @@ namespace ST.Save.Installer.Tests
 
         static nint NewNative(string ns, string name) => IL2CPP.il2cpp_object_new(IL2CPP.GetIl2CppClass(ns + ".dll", ns, name));
 
-        [Fact]
-        public void LoadDisplayInstaller_new_makes_a_native_object_and_runs_its_constructor_once()
+        static MonoInstaller Wrap(string installerClass, nint obj) =>
+            installerClass == "LoadDisplayInstaller" ? new LoadDisplayInstaller(obj) : new SaveManagerProjectInstaller(obj);
+
+        [Theory]
+        [InlineData("LoadDisplayInstaller")]
+        [InlineData("SaveManagerProjectInstaller")]
+        public void New_makes_a_native_object_and_runs_its_constructor_then_InstallBindings_runs_on_it(string installerClass)
         {
-            nint obj = Ptr(new LoadDisplayInstaller());
-            Assert.Equal(IL2CPP.GetIl2CppClass(Image, Ns, "LoadDisplayInstaller"), *(nint*)obj);
-            Assert.Equal(obj, Ptr(new LoadDisplayInstaller(obj)));
-            Assert.Equal(["ST.Save.Installer.LoadDisplayInstaller::.ctor"], StandInRuntime.MethodsRunOn(obj));
+            MonoInstaller installer = installerClass == "LoadDisplayInstaller" ? new LoadDisplayInstaller() : new SaveManagerProjectInstaller();
+            nint obj = Ptr(installer);
+            Assert.Equal(IL2CPP.GetIl2CppClass(Image, Ns, installerClass), *(nint*)obj);
+            Wrap(installerClass, obj).InstallBindings();
+            Assert.Equal([$"{Ns}.{installerClass}::.ctor", $"{Ns}.{installerClass}::InstallBindings"], StandInRuntime.MethodsRunOn(obj));
         }
 
         [Fact]
@@ -46,23 +52,6 @@ namespace ST.Save.Installer.Tests
             Assert.Equal(0, *Slot(obj, "LoadDisplayInstaller", "_loadMenu"));
             Assert.Null(installer._loadMenu);
             Assert.Equal(factory, Ptr(installer._loadSlotFactory));
-        }
-
-        [Fact]
-        public void LoadDisplayInstaller_InstallBindings_runs_natively_on_its_object()
-        {
-            var installer = new LoadDisplayInstaller();
-            installer.InstallBindings();
-            Assert.Contains("ST.Save.Installer.LoadDisplayInstaller::InstallBindings", StandInRuntime.MethodsRunOn(Ptr(installer)));
-        }
-
-        [Fact]
-        public void SaveManagerProjectInstaller_new_makes_a_native_object_and_runs_its_constructor_once()
-        {
-            nint obj = Ptr(new SaveManagerProjectInstaller());
-            Assert.Equal(IL2CPP.GetIl2CppClass(Image, Ns, "SaveManagerProjectInstaller"), *(nint*)obj);
-            Assert.Equal(obj, Ptr(new SaveManagerProjectInstaller(obj)));
-            Assert.Equal(["ST.Save.Installer.SaveManagerProjectInstaller::.ctor"], StandInRuntime.MethodsRunOn(obj));
         }
 
         [Fact]
@@ -87,14 +76,6 @@ namespace ST.Save.Installer.Tests
             Assert.Equal(positions, Ptr(installer._allStagePositionManager));
         }
 
-        [Fact]
-        public void SaveManagerProjectInstaller_InstallBindings_runs_natively_on_its_object()
-        {
-            var installer = new SaveManagerProjectInstaller();
-            installer.InstallBindings();
-            Assert.Contains("ST.Save.Installer.SaveManagerProjectInstaller::InstallBindings", StandInRuntime.MethodsRunOn(Ptr(installer)));
-        }
-
         [Theory]
         [InlineData("LoadDisplayInstaller")]
         [InlineData("SaveManagerProjectInstaller")]
@@ -103,8 +84,7 @@ namespace ST.Save.Installer.Tests
             nint subclass = StandInRuntime.DeclareClass("Mod.dll", "Mod", "Failing" + installerClass, IL2CPP.GetIl2CppClass(Image, Ns, installerClass), [], [],
                 ("InstallBindings", 0, _ => throw new InvalidOperationException("no bindings")));
             nint obj = IL2CPP.il2cpp_object_new(subclass);
-            MonoInstaller installer = installerClass == "LoadDisplayInstaller" ? new LoadDisplayInstaller(obj) : new SaveManagerProjectInstaller(obj);
-            Assert.Equal("no bindings", Assert.Throws<Il2CppException>(installer.InstallBindings).Message);
+            Assert.Equal("no bindings", Assert.Throws<Il2CppException>(Wrap(installerClass, obj).InstallBindings).Message);
             Assert.Equal(["Mod.Failing" + installerClass + "::InstallBindings"], StandInRuntime.MethodsRunOn(obj));
         }
 
