@@ -54,7 +54,7 @@ namespace ST.Save.Installer
         public unsafe SaveManagerProjectInstaller() : this(IL2CPP.il2cpp_object_new(Il2CppClassPointerStore<SaveManagerProjectInstaller>.NativeClassPtr))
         {
             nint exception = default;
-            IL2CPP.il2cpp_runtime_invoke(ConstructorMethodPtr, IL2CPP.Il2CppObjectBaseToPtrNotNull(this), (void**)null, ref exception);
+            IL2CPP.il2cpp_runtime_invoke(ConstructorMethodPtr, IL2CPP.Il2CppObjectBaseToPtrNotNull(this), null, ref exception);
             Il2CppException.RaiseExceptionIfNecessary(exception);
         }
 
@@ -118,7 +118,7 @@ namespace ST.Save.Installer
             // base method.
             nint method = IL2CPP.il2cpp_object_get_virtual_method(self, InstallBindingsMethodPtr);
             nint exception = default;
-            IL2CPP.il2cpp_runtime_invoke(method, self, (void**)null, ref exception);
+            IL2CPP.il2cpp_runtime_invoke(method, self, null, ref exception);
             Il2CppException.RaiseExceptionIfNecessary(exception);
         }
     }

@@ -37,7 +37,7 @@ namespace ST.Save.Installer
         public unsafe SavePathSettings() : this(IL2CPP.il2cpp_object_new(Il2CppClassPointerStore<SavePathSettings>.NativeClassPtr))
         {
             nint exception = default;
-            IL2CPP.il2cpp_runtime_invoke(ConstructorMethodPtr, IL2CPP.Il2CppObjectBaseToPtrNotNull(this), (void**)null, ref exception);
+            IL2CPP.il2cpp_runtime_invoke(ConstructorMethodPtr, IL2CPP.Il2CppObjectBaseToPtrNotNull(this), null, ref exception);
             Il2CppException.RaiseExceptionIfNecessary(exception);
         }
 
