@@ -28,13 +28,13 @@ namespace Il2CppInterop.Runtime
 
         public static void il2cpp_runtime_class_init(nint klass)
         {
-            NativeClass initialised = Target<NativeClass>(klass);
-            lock (initialised)
+            NativeClass nativeClass = Target<NativeClass>(klass);
+            lock (nativeClass)
             {
-                if (initialised.Initialised)
+                if (nativeClass.Initialised)
                     return;
-                initialised.Initialised = true;
-                initialised.StaticInitialiser?.Invoke();
+                nativeClass.Initialised = true;
+                nativeClass.StaticInitialiser?.Invoke();
             }
         }
 
